@@ -1,0 +1,5 @@
+public enum DataStatus
+{
+	IDLE,
+	PROCESSING,
+}

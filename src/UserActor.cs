@@ -1,0 +1,6 @@
+public class UserActor
+{
+	public int id;
+	public bool unlock_gallery;
+	public bool isunlocked;
+}

@@ -1,0 +1,5 @@
+public class UserLocation
+{
+	public int id;
+	public int warning;
+}

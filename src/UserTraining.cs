@@ -1,0 +1,5 @@
+public class UserTraining
+{
+	public int id;
+	public int level;
+}
