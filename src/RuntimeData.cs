@@ -521,9 +521,9 @@ public class RuntimeData : MonoBehaviour {
 			if( i == 1 ){
 				revenue = companyConfig.reward;
 			}else{
-				// Every level above 1 adds the value for the full level, not for i, so level 3
-				// gives reward + 2 × GetMulValue(..., 3).
-				revenue += (long)GenericHelper.GetMulValue( companyConfig.reward, companyConfig.reward_mul, level );
+				// Every level above 1 adds its own value, so level 3 gives reward +
+				// GetMulValue(..., 2) + GetMulValue(..., 3).
+				revenue += (long)GenericHelper.GetMulValue( companyConfig.reward, companyConfig.reward_mul, i );
 			}			
 		}
 
