@@ -471,8 +471,8 @@ public class RuntimeData : MonoBehaviour {
 	{
 		long diff = userData.usermain.stock_refresh - GenericHelper.Ticks2Secs( System.DateTime.Now.Ticks );
 		if (diff < 0) {
-			// Number of price steps to simulate: current seconds divided by the refresh interval.
-			long g = GenericHelper.Ticks2Secs( System.DateTime.Now.Ticks ) / userData.usermain.stock_refresh;
+			// Number of price steps to simulate: the time since the last refresh divided by the refresh interval.
+			long g = ( gameinfo.usermain[0].stock_refresh - diff ) / gameinfo.usermain[0].stock_refresh;
 			while( g > 0 ){
 				g--;
 				foreach( UserStock us in userData.userStocks ){
@@ -496,10 +496,10 @@ public class RuntimeData : MonoBehaviour {
 						us.today_price = us.today_price - us.today_price * v;
 					}
 					
-					if( us.target_price >= stock.max_price ){
-						us.target_price = stock.max_price;
-					}else if( us.target_price <= stock.min_price ){
-						us.target_price = stock.min_price;
+					if( us.today_price >= stock.max_price ){
+						us.today_price = stock.max_price;
+					}else if( us.today_price <= stock.min_price ){
+						us.today_price = stock.min_price;
 					}
 				}
 			}
@@ -861,10 +861,10 @@ public class RuntimeData : MonoBehaviour {
 	public static bool OnStartJob( int jobid ){
 		GameDB.Job job = gameinfo.job.Find (delegate(GameDB.Job x) {return x.id == jobid;});
 		UserJobData juserdata = userData.jobDataList.Find( delegate(UserJobData x) { return x.id == jobid; } );
-		juserdata.status = DataStatus.PROCESSING;
-		juserdata.timestamp = GenericHelper.Ticks2Secs ( System.DateTime.Now.Ticks );
-		// The job is marked running and saved even when popularity is short and false is returned.
+		// The job is marked running only when its popularity cost is paid.
 		if (userData.usermain.popular >= job.cost_popular) {
+			juserdata.status = DataStatus.PROCESSING;
+			juserdata.timestamp = GenericHelper.Ticks2Secs ( System.DateTime.Now.Ticks );
 			userData.usermain.popular -= job.cost_popular;
 			SaveData();
 			return true;

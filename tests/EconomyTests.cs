@@ -83,6 +83,11 @@ public class StockTests : GameTest
 			RuntimeData.RefreshStockPrice();
 			Assert.True(super.today_price >= before);
 		}
+		float max = Config.stock.Find(s => s.id == super.id).max_price;
+		super.today_price = max;
+		User.usermain.stock_refresh -= 61;
+		RuntimeData.RefreshStockPrice();
+		Assert.Equal(max, super.today_price);
 	}
 }
 

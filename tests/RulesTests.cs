@@ -82,8 +82,9 @@ public class DormJobTrainingTests : GameTest
 		Assert.True(RuntimeData.OnStartJob(1));
 		Assert.Equal(90, User.usermain.popular);
 		User.usermain.popular = 5;
+		DataStatus before = User.jobDataList[1].status;
 		Assert.False(RuntimeData.OnStartJob(2));
-		Assert.Equal(5, User.usermain.popular);
+		Assert.Equal((5L, before), (User.usermain.popular, User.jobDataList[1].status));
 	}
 
 	[Fact]
