@@ -556,7 +556,7 @@ public class RuntimeData : MonoBehaviour {
 				}
 			}else if( ce.id == 2 ){
 				if( companyConfig.id == 1 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 3 ){
 				// These effect ids do not affect revenue; several of them are applied to prices or
@@ -564,11 +564,11 @@ public class RuntimeData : MonoBehaviour {
 				continue;
 			}else if( ce.id == 4 ){
 				if( companyConfig.id == 2 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 5 ){
 				if( companyConfig.id == 2 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 6 ){
 				revenue += (long)( revenue * 0.1f );
@@ -576,80 +576,80 @@ public class RuntimeData : MonoBehaviour {
 				continue;
 			}else if( ce.id == 8 ){
 				if( companyConfig.id == 1 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 9 ){
 				if( companyConfig.id == 3 ){
-					revenue *= (long)10;
+					revenue *= 10;
 				}
 			}else if( ce.id == 10 ){
 				if( companyConfig.id == 4 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 11 ){
 				continue;
 			}else if( ce.id == 12 ){
 				if( companyConfig.id == 7 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 13 ){
 				continue;
 			}else if( ce.id == 14 ){
 				if( companyConfig.id == 5 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 15 ){
 				if( companyConfig.id == 5 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 16 ){
 				continue;
 			}else if( ce.id == 17 ){
 				if( companyConfig.id == 9 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 18 ){
 				if( companyConfig.id == 10 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 19 ){
 				continue;
 			}else if( ce.id == 20 ){
 				if( companyConfig.id == 7 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 21 ){
 				if( companyConfig.id == 7 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 22 ){
 				if( companyConfig.id == 8 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 23 ){
 				if( companyConfig.id == 8 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 24 ){
 				revenue *= 2;
 			}else if( ce.id == 25 ){
 				if( companyConfig.id == 9 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 26 ){
 				if( companyConfig.id == 9 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 27 ){
 				continue;
 			}else if( ce.id == 28 ){
 				if( companyConfig.id == 10 ){
-					revenue *= (long)2;
+					revenue *= 2;
 				}
 			}else if( ce.id == 29 ){
 				continue;
 			}else if( ce.id == 30 ){
-				revenue *= (long)2;
+				revenue *= 2;
 			}
 		}
 		return revenue;
