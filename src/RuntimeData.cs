@@ -455,16 +455,16 @@ public class RuntimeData : MonoBehaviour {
 	public static UserStock GenerateSuperStock()
 	{
 		// Random.value can return exactly 1, which would index one past the end; the clamp below
-		// keeps g in range.
-		int g = (int)(UnityEngine.Random.value * userData.userStocks.Count);
-		if (g >= userData.userStocks.Count) {
-			g = userData.userStocks.Count - 1;
+		// keeps the index in range.
+		int index = (int)(UnityEngine.Random.value * userData.userStocks.Count);
+		if (index >= userData.userStocks.Count) {
+			index = userData.userStocks.Count - 1;
 		}
 
-		userData.userStocks [g].increase_timer = GenericHelper.Ticks2Secs (System.DateTime.Now.Ticks) + gameinfo.usermain[0].stock_burst_time;
+		userData.userStocks [index].increase_timer = GenericHelper.Ticks2Secs (System.DateTime.Now.Ticks) + gameinfo.usermain[0].stock_burst_time;
 		SaveData ();
 
-		return userData.userStocks [g];
+		return userData.userStocks [index];
 	}
 
 	public static void RefreshStockPrice()
@@ -472,9 +472,9 @@ public class RuntimeData : MonoBehaviour {
 		long diff = userData.usermain.stock_refresh - GenericHelper.Ticks2Secs( System.DateTime.Now.Ticks );
 		if (diff < 0) {
 			// Number of price steps to simulate: the time since the last refresh divided by the refresh interval.
-			long g = ( gameinfo.usermain[0].stock_refresh - diff ) / gameinfo.usermain[0].stock_refresh;
-			while( g > 0 ){
-				g--;
+			long steps = ( gameinfo.usermain[0].stock_refresh - diff ) / gameinfo.usermain[0].stock_refresh;
+			while( steps > 0 ){
+				steps--;
 				foreach( UserStock us in userData.userStocks ){
 					GameDB.Stock stock = gameinfo.stock.Find( delegate(GameDB.Stock x) { return x.id == us.id; } );
 					us.last_price = us.today_price;
@@ -488,8 +488,8 @@ public class RuntimeData : MonoBehaviour {
 						us.today_price = us.today_price + us.today_price * v;
 						// The burst ends once its time has passed, and the stock goes back to
 						// random moves.
-						long dd = us.increase_timer - GenericHelper.Ticks2Secs(System.DateTime.Now.Ticks);
-						if( dd <= 0 ){
+						long burst_left = us.increase_timer - GenericHelper.Ticks2Secs(System.DateTime.Now.Ticks);
+						if( burst_left <= 0 ){
 							us.increase_timer = 0;
 						}
 					}else{
@@ -784,19 +784,19 @@ public class RuntimeData : MonoBehaviour {
 	public static void UpdatePopularFromHandbill ( GameDB.People people ) {
 		// Based on dorm 1 alone, scaled by the person's bonus; the trick bonuses compound in list
 		// order.
-		long popular_per_handbill4 = (long)( get_popular_per_handbill2() * people.bonus );
+		long popular = (long)( get_popular_per_handbill2() * people.bonus );
 		foreach (UserTrick ut in userData.trickDataList) {
 			if( ut.id == 22 && ut.unlocked ){
-				popular_per_handbill4 += (long)( popular_per_handbill4 * 0.1f );
+				popular += (long)( popular * 0.1f );
 			}
 			if( ut.id == 23 && ut.unlocked ){
-				popular_per_handbill4 += (long)( popular_per_handbill4 * 0.2f );
+				popular += (long)( popular * 0.2f );
 			}
 			if( ut.id == 24 && ut.unlocked ){
-				popular_per_handbill4 *= 2;
+				popular *= 2;
 			}
 		}
-		userData.usermain.popular += popular_per_handbill4;
+		userData.usermain.popular += popular;
 
 		UserLocation ul = userData.userLocation.Find (delegate(UserLocation x) {
 			return x.id == userData.usermain.location;
