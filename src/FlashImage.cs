@@ -15,8 +15,7 @@ public class FlashImage : MonoBehaviour
         var fm = ima.GetComponent<FlashImage>();
         if(fm == null)
         { 
-            var oj = ima.gameObject;
-            fm = oj.AddComponent<FlashImage>();
+            fm = ima.gameObject.AddComponent<FlashImage>();
         }
         fm.m_image = ima;
 

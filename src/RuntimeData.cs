@@ -282,7 +282,7 @@ public class RuntimeData : MonoBehaviour {
 					return default(T);
 				}
 			}
-			catch( System.Exception ex )
+			catch( System.Exception )
 			{
 				return default(T);
 			}
